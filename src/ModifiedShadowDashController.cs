@@ -4,7 +4,6 @@ using System.Reflection;
 
 using Microsoft.Xna.Framework;
 using Monocle;
-using MonoMod.Cil;
 using Mono.Cecil.Cil;
 
 using Celeste.Mod.Entities;

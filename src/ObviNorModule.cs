@@ -29,9 +29,11 @@ public class ObviNorModule : EverestModule {
 
     public override void Load() {
         ModifiedShadowDashController.Load();
+        ShadowDreamRebound.Load();
     }
 
     public override void Unload() {
         ModifiedShadowDashController.Unload();
+        ShadowDreamRebound.Unload();
     }
 }

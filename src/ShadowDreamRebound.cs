@@ -4,7 +4,6 @@ using Celeste.Mod.CherryHelper;
 using FMOD.Studio;
 using Microsoft.Xna.Framework;
 using Monocle;
-using MonoMod.Cil;
 
 namespace Celeste.Mod.ObviNor;
 
